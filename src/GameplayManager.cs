@@ -174,10 +174,10 @@ public class GameplayManager : MonoBehaviour {
         if(player1Score < 3 && player2Score < 3)
         {
             startTimer = 3;
-            player1Script.gameObject.transform.position = startPosP1;
-            player2Script.gameObject.transform.position = startPosP2;
-            player1Script.gameObject.transform.eulerAngles = new Vector3(-90, 180, 0);
-            player2Script.gameObject.transform.eulerAngles = new Vector3(-90, 180, 0);
+            player1Script.body.position = startPosP1;
+            player2Script.body.position = startPosP2;
+            player1Script.body.eulerAngles = new Vector3(-90, 180, 0);
+            player2Script.body.eulerAngles = new Vector3(-90, 180, 0);
         }
         else
         {

@@ -14,7 +14,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class Program
 {
-    public const string sceneName = "Slope";
+    public const string sceneName = "Main";
     const int terrainLayer = 0, playerLayer = 8, ignoreRaycastLayer = 2;
 
     static GameObject[] roots, bodies;
@@ -282,7 +282,7 @@ public static class Program
         {
             Vector3[] vertices = saver.chunk.mesh.vertices;
             screen.WriteLine(saver.gameObject.name + " " + saver.chunk.getState() + " heights "
-                + (vertices.Length == 0 ? "-" : F(vertices.Min(v => v.y)) + ".." + F(vertices.Max(v => v.y))));
+                + (vertices.Length == 0 ? "-" : vertices.Min(v => v.y).ToString("F3", CultureInfo.InvariantCulture) + ".." + vertices.Max(v => v.y).ToString("F3", CultureInfo.InvariantCulture)));
         }
         string directory = Application.dataPath + "\\World\\";
         screen.WriteLine("packs " + string.Join(" ", Directory.GetFiles(directory).Select(Path.GetFileName).OrderBy(f => f)));

@@ -107,7 +107,11 @@ public class GameTests
     public void Steering_ArmsFollowTheSticksAndPushesMoveThePlayer()
     {
         Scene.Open();
+        Scene.Run("run 2");
+        Transform world = Scene.Find("World").transform;
+        float height = world.InverseTransformPoint(Scene.Body(2)).y;
         Scene.Run(Scene.Start);
+        Assert.True(world.InverseTransformPoint(Scene.Body(2)).y < height - 0.001f, "the body slides downhill");
         Vector3 p1 = Scene.Body(1), p2 = Scene.Body(2);
 
         Transform hand = Scene.Find("P1LeftArm2").transform;

@@ -53,12 +53,8 @@ namespace UnityEngine
             return copy;
         }
 
-        public static void Destroy(Object o)
-        {
-            GameObject go = o as GameObject;
-            if (go != null) EngineLoop.toDestroy.Add(go);
-            else ((Component)o).gameObject.components.Remove((Component)o);
-        }
+        /// <summary>The object goes at the end of the frame.</summary>
+        public static void Destroy(Object o) { EngineLoop.toDestroy.Add((GameObject)o); }
 
         public static T FindObjectOfType<T>() where T : Object
         {
@@ -91,7 +87,7 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            return EngineLoop.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy && !o.destroyed);
+            return EngineLoop.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
         }
 
         public T AddComponent<T>() where T : Component, new()

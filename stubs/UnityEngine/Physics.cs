@@ -218,7 +218,7 @@ namespace UnityEngine
 
         internal static IEnumerable<Collider> Colliders()
         {
-            return EngineLoop.objects.Where(o => o.activeInHierarchy && !o.destroyed)
+            return EngineLoop.objects.Where(o => o.activeInHierarchy)
                 .SelectMany(o => o.components.OfType<Collider>()).Where(c => c.enabled);
         }
 
@@ -249,15 +249,11 @@ namespace UnityEngine
         /// <summary>Sends OnTriggerStay to the behaviours of each trigger whose bounds overlap another collider's.</summary>
         internal static void Triggers()
         {
-            List<Collider> all = Colliders().ToList();
-            foreach (Collider trigger in all.Where(c => c.isTrigger))
-            {
-                Bounds b = trigger.bounds;
-                foreach (Collider other in all)
-                    if (other != trigger && b.Intersects(other.bounds))
-                        foreach (MonoBehaviour m in trigger.gameObject.components.OfType<MonoBehaviour>().ToList())
-                            EngineLoop.Send(m, "OnTriggerStay", other);
-            }
+            List<KeyValuePair<Collider, Bounds>> all = Colliders().Select(c => new KeyValuePair<Collider, Bounds>(c, c.bounds)).ToList();
+            foreach (KeyValuePair<Collider, Bounds> trigger in all.Where(c => c.Key.isTrigger))
+                foreach (Collider other in all.Where(c => c.Key != trigger.Key && c.Value.Intersects(trigger.Value)).Select(c => c.Key))
+                    foreach (MonoBehaviour m in trigger.Key.gameObject.components.OfType<MonoBehaviour>().ToList())
+                        EngineLoop.Send(m, "OnTriggerStay", other);
         }
     }
 }

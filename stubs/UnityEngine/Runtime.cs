@@ -19,7 +19,7 @@ namespace UnityEngine
         static readonly Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo>();
 
         /// <summary>Every object in the open scene, in the order it was made.</summary>
-        public static IEnumerable<GameObject> Objects { get { return objects.Where(o => !o.destroyed); } }
+        public static IEnumerable<GameObject> Objects { get { return objects; } }
 
         internal static void Send(Component c, string message, object argument = null)
         {
@@ -41,7 +41,7 @@ namespace UnityEngine
 
         static bool Runs(MonoBehaviour b)
         {
-            return b.enabled && !b.destroyed && !b.gameObject.destroyed && b.gameObject.activeInHierarchy;
+            return b.enabled && b.gameObject.activeInHierarchy;
         }
 
         public static void Frame()

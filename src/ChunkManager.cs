@@ -140,7 +140,7 @@ public class ChunkManager
             for (int x2 = 0; x2 <= WorldGenerator.chunkQuadSubDivisions; x2++)
             {
                 float xx = heights[offsetX + x2, offsetY + y2];
-                if (xx != 0)
+                if (!float.IsNaN(xx))
                     xx = (xx + chunk.verticesCopy[x2 * (WorldGenerator.chunkQuadSubDivisions + 1) + y2].y) / 2;
                 else
                     xx = chunk.verticesCopy[x2 * (WorldGenerator.chunkQuadSubDivisions + 1) + y2].y;
@@ -173,6 +173,10 @@ public class ChunkManager
     public void interpollateBorders(int cx, int cz)
     {
         float[,] currentHeights = new float[WorldGenerator.chunkQuadSubDivisions * 3 + 1, WorldGenerator.chunkQuadSubDivisions * 3 + 1];
+        // NaN marks heights that no loaded chunk has filled.
+        for (int x = 0; x < currentHeights.GetLength(0); x++)
+            for (int y = 0; y < currentHeights.GetLength(1); y++)
+                currentHeights[x, y] = float.NaN;
 
         Chunk c, adj0, adj1, adj2, adj3, adj4, adj5, adj6, adj7, me;
         if (!getChunk(cx, cz, out me))
@@ -212,20 +216,25 @@ public class ChunkManager
 
         const int kernelSize = 9;
         int height = Mathf.FloorToInt(kernelSize * 0.5f);
+        float[,] sourceHeights = (float[,])currentHeights.Clone();
 
         for (int x = height; x < WorldGenerator.chunkQuadSubDivisions * 3 + 1 - height; x++)
         {
             for (int y = height; y < WorldGenerator.chunkQuadSubDivisions * 3 + 1 - height; y++)
             {
-                float value = 0;
+                // Missing heights are left out and the kernel is weighted by what is there.
+                float value = 0, weight = 0;
                 for (int xk = -height; xk <= height; xk++)
                 {
                     for (int yk = -height; yk <= height; yk++)
                     {
-                        value += currentHeights[x + xk, y + yk] * gausianKernel[xk + height, yk + height];
+                        if (float.IsNaN(sourceHeights[x + xk, y + yk]))
+                            continue;
+                        value += sourceHeights[x + xk, y + yk] * gausianKernel[xk + height, yk + height];
+                        weight += gausianKernel[xk + height, yk + height];
                     }
                 }
-                currentHeights[x, y] = value;
+                currentHeights[x, y] = value / weight;
             }
         }
 

@@ -93,5 +93,12 @@ public class WorldTests
         Scene.Open(dataPath: data);
         Scene.Run("run 2");
         Assert.Equal(smoothed, Heights(-1, 1));
+
+        // Flat ground stays flat where the chunk has no neighbours, at the track's edge and start.
+        for (int cz = 0; cz < 5; cz++)
+            WritePack(Path.Combine(data, "World", cz + ".cnkPck"), 0.1f);
+        Scene.Open(edit: true, dataPath: data);
+        Scene.Run("run 1", "set Chunk_-2_0 ChunkSaver interpollateBorders true", "run 1");
+        Assert.All(Heights(-2, 0), h => Assert.InRange(h, 0.0999f, 0.1001f));
     }
 }

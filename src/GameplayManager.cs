@@ -27,11 +27,7 @@ public class GameplayManager : MonoBehaviour {
     public GameObject[] P1SnowflakesUI;
     public GameObject[] P2SnowflakesUI;
     public GameObject[] killBoxObj;
-    /// <summary>
-    /// Fixed at three entries, so more kill boxes in the inspector than this would overflow in
-    /// Start.
-    /// </summary>
-    private KillBoxScript[] killBoxObjScript = new KillBoxScript[3];
+    private KillBoxScript[] killBoxObjScript;
     public GameObject cameraObj;
     private CameraScript cameraObjScript;
     private RagdollTest player1Script, player2Script;
@@ -40,6 +36,7 @@ public class GameplayManager : MonoBehaviour {
 	// Use this for initialization
 	void Start ()
     {
+        killBoxObjScript = new KillBoxScript[killBoxObj.Length];
         for(int i = 0; i < killBoxObj.Length; i++)
         {
             killBoxObjScript[i] = killBoxObj[i].GetComponent<KillBoxScript>();

@@ -93,14 +93,19 @@ public class GameTests
     [Fact]
     public void KillBoxes_ScoreOnlyOnceControlIsOn()
     {
-        Scene.Open();
-        Scene.Run("set GameplayManager GameplayManager grabStartPosAtStart false",
-                  "set GameplayManager GameplayManager startPosP1 -5,0.64,5.35",
-                  "set GameplayManager GameplayManager startPosP2 5,5,-60",
-                  "key Space down", "run 1", "key Space up", "run 190");
-        Assert.Equal(0, Scene.Flakes(1));
-        Scene.Run("run 20");
-        Assert.Equal(1, Scene.Flakes(1));
+        // The scene's three kill boxes, then a scene with only two.
+        foreach (int boxes in new[] { 3, 2 })
+        {
+            Scene.Open();
+            Scene.Manager.killBoxObj = Scene.Manager.killBoxObj.Skip(3 - boxes).ToArray();
+            Scene.Run("set GameplayManager GameplayManager grabStartPosAtStart false",
+                      "set GameplayManager GameplayManager startPosP1 -5,0.64,5.35",
+                      "set GameplayManager GameplayManager startPosP2 5,5,-60",
+                      "key Space down", "run 1", "key Space up", "run 190");
+            Assert.Equal(0, Scene.Flakes(1));
+            Scene.Run("run 20");
+            Assert.Equal(1, Scene.Flakes(1));
+        }
     }
 
     [Fact]

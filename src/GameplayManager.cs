@@ -142,9 +142,8 @@ public class GameplayManager : MonoBehaviour {
                     TimerUIText.text = null;
             }
 
-            // Control is enabled on every frame in the window between 0 and -1, after which the
-            // timer stops.
-            if(startTimer < 0 && startTimer > -1)
+            // Control is enabled once, on the frame the countdown passes 0.
+            if(startTimer < 0 && startTimer >= -Time.deltaTime)
             {
                 EnableControl();                
             }

@@ -40,10 +40,11 @@ public class CameraScript : MonoBehaviour
 			// from player1.
 			Vector3 playerVect = new Vector3(cameraVec.x, player1.transform.position.y, player1.transform.position.z);
 			offset = transform.position - playerVect;
-			// x offset is zeroed because the final position adds offset.x to the current x every
-			// frame.
+			// x offset is zeroed so the camera keeps its own x.
 			offset.x = 0;
 		}
+		// The x offset is applied once here, so the camera keeps a fixed x.
+		transform.position += new Vector3(offset.x, 0, 0);
 	}
 
 	// Update is called once per frame
@@ -89,7 +90,7 @@ public class CameraScript : MonoBehaviour
 		 * x is constant at a set distance away from slope (based on given offset) 
 		 * y is at height of slope (based on given offset) +- some stuff
 		 */
-		transform.position = new Vector3(transform.position.x + offset.x,
+		transform.position = new Vector3(transform.position.x,
 											yPos,
 			playerAhead.transform.position.z - playerDistance/2 + offset.z
 							);

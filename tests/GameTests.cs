@@ -175,6 +175,12 @@ public class GameTests
         Assert.InRange(follow.x - p1.x, -0.05f, 0.05f);
         Assert.InRange(follow.z - (p1.z - 10), -0.2f, 0.2f);
         Assert.True(follow.y - p1.y > 7, "the follow camera lifts off the ground");
+
+        // An offset set in the inspector instead of grabbed: x stays fixed, moved once by its x.
+        Scene.Open();
+        float x = Scene.Find("MainCamera").transform.position.x;
+        Scene.Run("set MainCamera CameraScript grabOffsetAtStart false", "set MainCamera CameraScript offset 2,12,-20", "run 20");
+        Assert.Equal(x + 2, Scene.Find("MainCamera").transform.position.x);
     }
 
     [Fact]

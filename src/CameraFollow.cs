@@ -45,9 +45,8 @@ public class CameraFollow : MonoBehaviour {
 
 			if(distanceFromGround < minHeight) {
 
-				// Lerps toward a point minHeight above the current position, so the camera keeps
-				// rising while it stays within minHeight of the hit point.
-				transform.position = Vector3.Lerp(transform.position, transform.position + Vector3.up * minHeight, moveSpeed * Time.deltaTime);
+				// Lerps toward the point minHeight above the ground below.
+				transform.position = Vector3.Lerp(transform.position, hit.point + Vector3.up * minHeight, moveSpeed * Time.deltaTime);
 			}
 		}
 	}

@@ -197,6 +197,9 @@ public class RagdollTest : MonoBehaviour {
     /// the teleport as arm velocity.
     /// </summary>
     public void Reset() {
+        // The editor also calls Reset when the component is added, before Start has run.
+        if (allRigidbodies == null)
+            return;
         for( int i = 0; i < allRigidbodies.Length; i++) {
             allRigidbodies[i].velocity = Vector3.zero;
             allRigidbodies[i].angularVelocity = Vector3.zero;

@@ -39,10 +39,10 @@ public class FrictionPoint : MonoBehaviour {
 	void FixedUpdate() {
 		float fricScale = baseFriction;
 		// Biome colour at the point: red weights snow friction and alpha weights ice friction.
-		Color night =  worldGenerator.chunkManager.getBiomeAt(transform.TransformPoint(localPoint));
+		Color biomeColor =  worldGenerator.chunkManager.getBiomeAt(transform.TransformPoint(localPoint));
 		//R for snow, A for ice
-		float snowView = night.r;
-		float icyView = night.a;
+		float snowness = biomeColor.r;
+		float iceness = biomeColor.a;
 
 		Vector3 point = transform.TransformPoint(localPoint);
 		// Velocity is displacement per physics step, not per second, so the friction values are
@@ -50,7 +50,7 @@ public class FrictionPoint : MonoBehaviour {
 		velocity = point - previousPos;
 		previousPos = point;
 
-		fricScale += (iceFriction * icyView) + (snowFriction * snowView) ;
+		fricScale += (iceFriction * iceness) + (snowFriction * snowness) ;
 
 		// Impulse opposes motion and is scaled by mass, e.g. 0.5 units moved with friction 0.2 and
 		// mass 10 gives an impulse of 1 backward.

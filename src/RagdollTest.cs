@@ -137,8 +137,6 @@ public class RagdollTest : MonoBehaviour {
 			Vector3 shoulderWorld = bodyTransform.TransformPoint(shoulder);
 			Debug.DrawLine(shoulderWorld, shoulderWorld + reachTarget, Color.blue);
 
-            var thisArmDirection = bodyTransform.TransformDirection(armDirection);
-
             // Only stick directions leaning outward past circleFull reach freely; anything else is
             // folded back to the side.
             if (Vector3.Dot(reachTarget, bodyTransform.TransformDirection(armDirection)) > circleFull) {
@@ -183,7 +181,6 @@ public class RagdollTest : MonoBehaviour {
                 }
             }
             for( int i = 0; i < joints.Count; i++) {
-                Quaternion forwardToUp = Quaternion.FromToRotation(new Vector3(0,90,0), reachTarget);
                 joints[i].jointTransform.rotation = Quaternion.FromToRotation(armDirection, reachTarget);
             }
             Debug.DrawRay(shoulderWorld, bodyTransform.TransformDirection(armDirection), Color.green);
@@ -333,8 +330,8 @@ public class RagdollTest : MonoBehaviour {
             Vector3 finalforce = Vector3.zero;
             Vector3 locvel;
 
-			Vector3 rightarmworld = body.transform.TransformPoint(rightShoulder);
-            Vector3 leftarmworld = body.transform.TransformPoint(leftShoulder);
+			Vector3 rightShoulderWorld = body.transform.TransformPoint(rightShoulder);
+            Vector3 leftShoulderWorld = body.transform.TransformPoint(leftShoulder);
             for (int i = 0; i < leftArmPushingJoints.Count; i++) {
                 Color frictionVelocityLerps = worldGenerator.chunkManager.getBiomeAt(leftArmPushingJoints[i].position);
                 float SnowJointness = frictionVelocityLerps.r;
@@ -351,7 +348,7 @@ public class RagdollTest : MonoBehaviour {
 				locvel += customLocVel * LerpedLocalVelocityFraction;
                 locvel -= Vector3.Dot(locvel, body.transform.forward) * body.transform.forward;
 
-				Vector3 directionFromShoulder = leftArmPushingJoints[i].position - leftarmworld;
+				Vector3 directionFromShoulder = leftArmPushingJoints[i].position - leftShoulderWorld;
                 float reductionOnDistanceFromShoulder;
 				// Outward reach along the arm direction divided by the rest distance; below
 				// frictionReductionOnDistance the joint gives no friction, so tucked hands don't
@@ -388,19 +385,19 @@ public class RagdollTest : MonoBehaviour {
 				locvel += customLocVel * LerpedLocalVelocityFraction;
                 locvel -= Vector3.Dot(locvel, body.transform.forward) * body.transform.forward;
 
-				Vector3 directionFromShoulder = rightArmPushingJoints[i].position - rightarmworld;
+				Vector3 directionFromShoulder = rightArmPushingJoints[i].position - rightShoulderWorld;
                 float reductionOnDistanceFromShoulder;
 				reductionOnDistanceFromShoulder = Vector3.Dot( directionFromShoulder, Vector3.Normalize( body.TransformDirection(rightArm.armDirection))) / rightJointsDefaultDistance[i];
                 
                 reductionOnDistanceFromShoulder = Mathf.Max( 0, reductionOnDistanceFromShoulder - frictionReductionOnDistance);
-				Vector3 finalForceArmForce = -locvel * LerpedArmsFriction * reductionOnDistanceFromShoulder;
-                finalforce = finalforce + finalForceArmForce;
+				Vector3 finalFrictionArmForce = -locvel * LerpedArmsFriction * reductionOnDistanceFromShoulder;
+                finalforce = finalforce + finalFrictionArmForce;
 					
-                Debug.DrawRay(rightArmPushingJoints[i].position, finalForceArmForce * 200, Color.green);
+                Debug.DrawRay(rightArmPushingJoints[i].position, finalFrictionArmForce * 200, Color.green);
 
                 Vector3 clampedJointpos = rightArmPushingJoints[i].position - bodyPhysics.position;
                 clampedJointpos -= Vector3.Dot(clampedJointpos, body.transform.forward) * body.transform.forward;
-                torque += Vector3.Cross(clampedJointpos, finalForceArmForce).y;
+                torque += Vector3.Cross(clampedJointpos, finalFrictionArmForce).y;
                 previousPositionsRightJoints[i] = rightArmPushingJoints[i].position;
             }
 						

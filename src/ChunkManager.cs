@@ -178,7 +178,7 @@ public class ChunkManager
             for (int y = 0; y < currentHeights.GetLength(1); y++)
                 currentHeights[x, y] = float.NaN;
 
-        Chunk c, adj0, adj1, adj2, adj3, adj4, adj5, adj6, adj7, me;
+        Chunk adj0, adj1, adj2, adj3, adj4, adj5, adj6, adj7, me;
         if (!getChunk(cx, cz, out me))
             return;
 
@@ -188,23 +188,23 @@ public class ChunkManager
         getChunk(cx - 1, cz, out adj1);
         fillHeights(ref currentHeights, ref adj1, 0, WorldGenerator.chunkQuadSubDivisions);
 
-        getChunk(cx - 1, cz + 1, out c);
-        fillHeights(ref currentHeights, ref c, 0, 2 * WorldGenerator.chunkQuadSubDivisions);
+        getChunk(cx - 1, cz + 1, out adj2);
+        fillHeights(ref currentHeights, ref adj2, 0, 2 * WorldGenerator.chunkQuadSubDivisions);
 
         /*-------------------------------------------------------------------------------------*/
 
-        getChunk(cx, cz - 1, out adj2);
-        fillHeights(ref currentHeights, ref adj2, WorldGenerator.chunkQuadSubDivisions, 0);
+        getChunk(cx, cz - 1, out adj3);
+        fillHeights(ref currentHeights, ref adj3, WorldGenerator.chunkQuadSubDivisions, 0);
 
         fillHeights(ref currentHeights, ref me, WorldGenerator.chunkQuadSubDivisions, WorldGenerator.chunkQuadSubDivisions);
 
-        getChunk(cx, cz + 1, out adj3);
-        fillHeights(ref currentHeights, ref adj3, WorldGenerator.chunkQuadSubDivisions, 2 * WorldGenerator.chunkQuadSubDivisions);
+        getChunk(cx, cz + 1, out adj4);
+        fillHeights(ref currentHeights, ref adj4, WorldGenerator.chunkQuadSubDivisions, 2 * WorldGenerator.chunkQuadSubDivisions);
 
         /*-------------------------------------------------------------------------------------*/
 
-        getChunk(cx + 1, cz - 1, out adj4);
-        fillHeights(ref currentHeights, ref adj4, 2 * WorldGenerator.chunkQuadSubDivisions, 0);
+        getChunk(cx + 1, cz - 1, out adj5);
+        fillHeights(ref currentHeights, ref adj5, 2 * WorldGenerator.chunkQuadSubDivisions, 0);
 
         getChunk(cx + 1, cz, out adj6);
         fillHeights(ref currentHeights, ref adj6, 2 * WorldGenerator.chunkQuadSubDivisions, WorldGenerator.chunkQuadSubDivisions);
@@ -214,7 +214,6 @@ public class ChunkManager
 
         /*-------------------------------------------------------------------------------------*/
 
-        const int kernelSize = 9;
         int height = Mathf.FloorToInt(kernelSize * 0.5f);
         float[,] sourceHeights = (float[,])currentHeights.Clone();
 
@@ -240,11 +239,11 @@ public class ChunkManager
 
         storeHeights(ref currentHeights, ref adj0, 0, 0);
         storeHeights(ref currentHeights, ref adj1, 0, WorldGenerator.chunkQuadSubDivisions);
-        storeHeights(ref currentHeights, ref c, 0, 2 * WorldGenerator.chunkQuadSubDivisions);
-        storeHeights(ref currentHeights, ref adj2, WorldGenerator.chunkQuadSubDivisions, 0);
+        storeHeights(ref currentHeights, ref adj2, 0, 2 * WorldGenerator.chunkQuadSubDivisions);
+        storeHeights(ref currentHeights, ref adj3, WorldGenerator.chunkQuadSubDivisions, 0);
         storeHeights(ref currentHeights, ref me, WorldGenerator.chunkQuadSubDivisions, WorldGenerator.chunkQuadSubDivisions);
-        storeHeights(ref currentHeights, ref adj3, WorldGenerator.chunkQuadSubDivisions, 2 * WorldGenerator.chunkQuadSubDivisions);
-        storeHeights(ref currentHeights, ref adj4, 2 * WorldGenerator.chunkQuadSubDivisions, 0);
+        storeHeights(ref currentHeights, ref adj4, WorldGenerator.chunkQuadSubDivisions, 2 * WorldGenerator.chunkQuadSubDivisions);
+        storeHeights(ref currentHeights, ref adj5, 2 * WorldGenerator.chunkQuadSubDivisions, 0);
         storeHeights(ref currentHeights, ref adj6, 2 * WorldGenerator.chunkQuadSubDivisions, WorldGenerator.chunkQuadSubDivisions);
         storeHeights(ref currentHeights, ref adj7, 2 * WorldGenerator.chunkQuadSubDivisions, 2 * WorldGenerator.chunkQuadSubDivisions);
     }

@@ -9,9 +9,9 @@ public class GameplayManager : MonoBehaviour {
     private int gameState = 0;
     public bool AI = false;
     public GameObject titleUI;
-    private Image titleUIText;
+    private Image titleUIImage;
     public Text subTitleUIText;
-    private Color titleUITextColor;
+    private Color titleUIColor;
     public GameObject TimerUI;
     private Text TimerUIText;
     public GameObject CenterUI;
@@ -53,8 +53,8 @@ public class GameplayManager : MonoBehaviour {
 
         TimerUIText = TimerUI.GetComponent<Text>();
         CenterUIText = CenterUI.GetComponent<Text>();
-        titleUIText = titleUI.GetComponent<Image>();
-        titleUITextColor = Color.white;
+        titleUIImage = titleUI.GetComponent<Image>();
+        titleUIColor = Color.white;
         
         CenterUITextColor = Color.black;
         CenterUITextColor.a = 0.0f;
@@ -93,12 +93,12 @@ public class GameplayManager : MonoBehaviour {
         {
             // Fades by 0.02 per frame, so the title takes about 50 frames regardless of frame
             // rate.
-            titleUITextColor.a -= 0.02f;
-            titleUIText.color = titleUITextColor;
+            titleUIColor.a -= 0.02f;
+            titleUIImage.color = titleUIColor;
             subTitleUIText.color = CenterUITextColor;
-            titleUIText.transform.localPosition += new Vector3(0, 1, 0);
+            titleUIImage.transform.localPosition += Vector3.up;
 
-            if(titleUITextColor.a <= 0)
+            if(titleUIColor.a <= 0)
             {
                 gameState = 2;
             }

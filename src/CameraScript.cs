@@ -35,10 +35,9 @@ public class CameraScript : MonoBehaviour
 	{
 		if (grabOffsetAtStart)
 		{
-			var cameraVec = transform.position;
 			// The camera's own x is used, so the stored offset only keeps the y and z difference
 			// from player1.
-			Vector3 playerVect = new Vector3(cameraVec.x, player1.transform.position.y, player1.transform.position.z);
+			Vector3 playerVect = new Vector3(transform.position.x, player1.transform.position.y, player1.transform.position.z);
 			offset = transform.position - playerVect;
 			// x offset is zeroed so the camera keeps its own x.
 			offset.x = 0;

@@ -273,7 +273,7 @@ public static class Program
         List<Vector2> loaded = EngineLoop.Objects.Select(o => o.GetComponent<ChunkSaver>()).Where(s => s != null).Select(s => s.chunk.chunkPos).ToList();
         screen.WriteLine("chunks " + loaded.Count + " rows " + loaded.Select(p => p.y).Distinct().Count());
         AudioSource song = music.GetComponent<AudioSource>();
-        screen.WriteLine("music " + song.clip.name + (song.isPlaying ? " playing" : " stopped"));
+        screen.WriteLine("music " + (song.clip == null ? "none" : song.clip.name) + (song.isPlaying ? " playing" : " stopped"));
     }
 
     static void PrintChunks()
